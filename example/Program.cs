@@ -16,20 +16,22 @@ foreach (SkinDef skin in skinController.skins)
 }
 SkinnedMeshRenderer[] renderers = model.GetComponentsInChildren<SkinnedMeshRenderer>(true);
 string[] looks = Array.ConvertAll(renderers, Look);
+Transform head = Game.FindBone(model, "head");
 for (int skinIndex = skinController.skins.Length - 1; skinIndex >= 0; skinIndex--)
 {
     skinController.ApplySkin(skinIndex);
     Console.WriteLine($"\nApplied {skinController.skins[skinIndex].name}:");
     for (int i = 0; i < renderers.Length; i++)
     {
-        if (Look(renderers[i]) != looks[i])
+        string look = Look(renderers[i]);
+        if (look != looks[i])
         {
-            Console.WriteLine($"  {renderers[i].name}: {looks[i]} -> {Look(renderers[i])}");
-            looks[i] = Look(renderers[i]);
+            Console.WriteLine($"  {renderers[i].name}: {looks[i]} -> {look}");
+            looks[i] = look;
         }
     }
-    Console.WriteLine($"  under \"head\": {Game.FindBone(model, "head").childCount} pieces; colliders on the model: {model.GetComponentsInChildren<DynamicBoneCollider>(true).Length}");
-    foreach (Transform piece in Game.FindBone(model, "head"))
+    Console.WriteLine($"  under \"head\": {head.childCount} pieces; colliders on the model: {model.GetComponentsInChildren<DynamicBoneCollider>(true).Length}");
+    foreach (Transform piece in head)
     {
         var dynamicBone = piece.GetComponent<DynamicBone>();
         Console.WriteLine($"    {piece.name}: root {dynamicBone.m_Root.name}, damping {dynamicBone.m_Damping}, elasticity {dynamicBone.m_Elasticity}, stiffness {dynamicBone.m_Stiffness}, inert {dynamicBone.m_Inert}, force {dynamicBone.m_Force}");

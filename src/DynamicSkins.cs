@@ -154,7 +154,7 @@ namespace RuneFoxMods.DynamicSkins
 
         // The manager keys a piece by the token and integer given to AddModification; the body name and
         // the flag are not read.
-        public Modification(string prefabPath, string parentBoneName, string bodyName, string skinNameToken, int boneIndex, bool enabled, AssetBundle assetBundle)
+        public Modification(string prefabPath, string parentBoneName, string bodyName, string skinNameToken, int index, bool enabled, AssetBundle assetBundle)
         {
             this.prefabPath = prefabPath;
             this.parentBoneName = parentBoneName;
